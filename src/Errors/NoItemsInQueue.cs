@@ -1,0 +1,11 @@
+using System;
+
+namespace AcarsLib.Errors
+{
+    /// <summary>
+    /// Thrown when items are asked of an empty FixedQueue.
+    /// </summary>
+    public class NoItemsInQueue : Exception
+    {
+    }
+}
