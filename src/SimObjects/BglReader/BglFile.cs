@@ -53,6 +53,9 @@ namespace AcarsLib.SimObjects.BglReader
                         case SectionType.AirportSummary:
                             readRecords(dataEnd, 0x0032, () => new AirportSummary(this));
                             break;
+                        case SectionType.SceneryObject:
+                            readNode(new SceneryObjectSubSection(this) { FilePosition = dataOffset, NodeSize = dataEnd - dataOffset });
+                            break;
                     }
                 }
             }
@@ -77,10 +80,14 @@ namespace AcarsLib.SimObjects.BglReader
                     continue;
                 }
 
-                var node = createNode();
-                node.Read();
-                Nodes.Add(node);
+                readNode(createNode());
             }
+        }
+
+        private void readNode(BglNode node)
+        {
+            node.Read();
+            Nodes.Add(node);
         }
 
         public void Dispose()
