@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using AcarsLib.SimObjects.BglReader.Records;
 using AcarsLib.SimObjects.BglReader.Types;
+using AcarsLib.SimObjects.BglReader.Utils;
 
 namespace AcarsLib.SimObjects.BglReader
 {
@@ -55,6 +56,9 @@ namespace AcarsLib.SimObjects.BglReader
                             break;
                         case SectionType.SceneryObject:
                             readNode(new SceneryObjectSubSection(this) { FilePosition = dataOffset, NodeSize = dataEnd - dataOffset });
+                            break;
+                        case SectionType.TerrainVector:
+                            readNode(new VectorAttributes(this));
                             break;
                     }
                 }

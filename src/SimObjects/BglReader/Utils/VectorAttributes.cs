@@ -8,7 +8,8 @@ using AcarsLib.SimObjects.BglReader.Records;
 namespace AcarsLib.SimObjects.BglReader.Utils
 {
     /// <summary>
-    /// The attribute block of a terrain vector subsection, whose entries the shapes point at.
+    /// A terrain vector subsection: a 0x20-byte header, the attribute block whose entries the
+    /// shapes point at, then the shapes, read as this node's children.
     /// </summary>
     public class VectorAttributes : BglNode
     {
@@ -41,5 +42,37 @@ namespace AcarsLib.SimObjects.BglReader.Utils
         /// its fields (the GUID value under "Guid"), or null where the data is not one GUID.
         /// </summary>
         public List<Tuple<uint, uint, Guid, NameValueCollection>> Attributes { get; }
+
+        public override void Read()
+        {
+            var reader = _bglFile.FileReader;
+            FilePosition = reader.BaseStream.Position;
+
+            var header = reader.ReadBytes(0x20);
+            var qmid = BitConverter.ToUInt32(header, 0x04);
+            var nbShapes = BitConverter.ToUInt32(header, 0x0C);
+            AttributesBuffer = reader.ReadBytes(BitConverter.ToInt32(header, 0x10));
+
+            // Entries: a 16-byte GUID, a DWORD data size, then the data.
+            for (var offset = 0; offset < AttributesBuffer.Length;)
+            {
+                var guid = new Guid(AttributesBuffer.AsSpan(offset, 16));
+                var size = BitConverter.ToUInt32(AttributesBuffer, offset + 16);
+                var fields = size == 16
+                    ? new NameValueCollection { { "Guid", new Guid(AttributesBuffer.AsSpan(offset + 20, 16)).ToString() } }
+                    : null;
+                Attributes.Add(Tuple.Create((uint) offset, size, guid, fields));
+                offset += 20 + (int) size;
+            }
+
+            for (var i = 0; i < nbShapes; i++)
+            {
+                var shape = new VectorShape(_bglFile, this) { ParentVectorAttributes = this, Qmid = new Qmid(qmid) };
+                shape.Read();
+                ChildNodes.Add(shape);
+            }
+
+            NodeSize = reader.BaseStream.Position - FilePosition;
+        }
     }
 }
