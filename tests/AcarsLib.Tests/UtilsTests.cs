@@ -28,6 +28,9 @@ public class UtilsTests
         Assert.Equal("0-30m", DateTimeUtils.TimeRangeString(-5));
         Assert.Equal("0-1hr", DateTimeUtils.TimeRangeString(45));
         Assert.Equal("1-2hr", DateTimeUtils.TimeRangeString(61));
+        Assert.Equal("11-12hr", DateTimeUtils.TimeRangeString(700));
+        Assert.Equal("19-20hr", DateTimeUtils.TimeRangeString(1141));
+        Assert.Equal("> 20hr", DateTimeUtils.TimeRangeString(1201));
     }
 
     [Fact]

@@ -114,9 +114,9 @@ public class AirportRecord : BglNode
         // Stored as thousandths, so 152400 becomes 152.4.
         Altitude = reader.ReadInt32() / 1000d;
 
-        // Twelve header bytes are skipped unread, so the tower properties are never filled in
-        // here.
-        reader.ReadBytes(12);
+        TowerLongitude = Utility.LongitudeFromDword(reader.ReadUInt32());
+        TowerLatitude = Utility.LatitudeFromDword(reader.ReadUInt32());
+        TowerAltitude = reader.ReadInt32() / 1000d;
 
         MagneticVariation = reader.ReadSingle();
         // Values above 180 become negative. Example: 350 becomes -10.
@@ -173,6 +173,7 @@ public class AirportRecord : BglNode
                     case 0x19:
                         node = new AirportName(_bglFile, this) {SectionId = recId};
                         node.Read();
+                        AirportName = ((AirportName) node).Name;
                         break;
                     case 0x33:
                         node = new AirportDelete(_bglFile, this) {SectionId = recId};
@@ -348,6 +349,8 @@ public class AirportRecord : BglNode
             HasAvGas = false;
             return;
         }
+
+        HasAvGas = true;
 
         if (((int) flags[1] & 12) >= 4)
             Fuel.Add("MOGAS : " + getFuelAvailability((byte) ((int) flags[1] & 12)));

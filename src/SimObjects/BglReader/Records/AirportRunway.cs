@@ -361,8 +361,7 @@ namespace AcarsLib.SimObjects.BglReader.Records
         /// </summary>
         private void setPattern(byte patternByte)
         {
-            // PrimaryTakeOff is set unconditionally, so it is present whatever bit 0 holds.
-            PatternFlags = RunwayPatternFlags.PrimaryTakeOff;
+            PatternFlags = 0;
 
             if ((patternByte & 0x01) == 0)
             {

@@ -120,63 +120,63 @@ namespace AcarsLib.SimObjects.BglReader.Records
         }
 
         /// <summary>
-        /// Each fuel grade uses a 2-bit field; an entry is added only when both bits are set, so
-        /// only Yes (3) ever appears.
+        /// Each fuel grade uses a 2-bit field; an entry is added with its availability unless that
+        /// is No (0).
         /// </summary>
         private static void parseFuelFlags(uint fuelFlags, ref Dictionary<string, FuelAvailabilityEnum> fuelAvailability)
         {
             // AvGas
-            if ((fuelFlags & 0x03) == 0x03)
+            if ((fuelFlags & 0x03) != 0)
             {
                 fuelAvailability.Add("Octane 73", (FuelAvailabilityEnum)(fuelFlags & 0x03));
             }
-            if ((fuelFlags & 0x0C) == 0x0C)
+            if ((fuelFlags & 0x0C) != 0)
             {
                 fuelAvailability.Add("Octane 87", (FuelAvailabilityEnum)((fuelFlags & 0x0C) >> 2));
             }
-            if ((fuelFlags & 0x30) == 0x30)
+            if ((fuelFlags & 0x30) != 0)
             {
                 fuelAvailability.Add("Octane 100", (FuelAvailabilityEnum)((fuelFlags & 0x30) >> 4));
             }
-            if ((fuelFlags & 0xC0) == 0xC0)
+            if ((fuelFlags & 0xC0) != 0)
             {
                 fuelAvailability.Add("Octane 130", (FuelAvailabilityEnum)((fuelFlags & 0xC0) >> 6));
             }
-            if ((fuelFlags & 0x300) == 0x300)
+            if ((fuelFlags & 0x300) != 0)
             {
                 fuelAvailability.Add("Octane 145", (FuelAvailabilityEnum)((fuelFlags & 0x300) >> 8));
             }
-            if ((fuelFlags & 0xC00) == 0xC00)
+            if ((fuelFlags & 0xC00) != 0)
             {
                 fuelAvailability.Add("MOGAS", (FuelAvailabilityEnum)((fuelFlags & 0xC00) >> 10));
             }
 
             // Jet
-            if ((fuelFlags & 0x3000) == 0x3000)
+            if ((fuelFlags & 0x3000) != 0)
             {
                 fuelAvailability.Add("Jet", (FuelAvailabilityEnum)((fuelFlags & 0x3000) >> 12));
             }
-            if ((fuelFlags & 0xC000) == 0xC000)
+            if ((fuelFlags & 0xC000) != 0)
             {
                 fuelAvailability.Add("JetA", (FuelAvailabilityEnum)((fuelFlags & 0xC000) >> 14));
             }
-            if ((fuelFlags & 0x30000) == 0x30000)
+            if ((fuelFlags & 0x30000) != 0)
             {
                 fuelAvailability.Add("JetA1", (FuelAvailabilityEnum)((fuelFlags & 0x30000) >> 16));
             }
-            if ((fuelFlags & 0xC0000) == 0xC0000)
+            if ((fuelFlags & 0xC0000) != 0)
             {
                 fuelAvailability.Add("JetAP", (FuelAvailabilityEnum)((fuelFlags & 0xC0000) >> 18));
             }
-            if ((fuelFlags & 0x300000) == 0x300000)
+            if ((fuelFlags & 0x300000) != 0)
             {
                 fuelAvailability.Add("JetB", (FuelAvailabilityEnum)((fuelFlags & 0x300000) >> 20));
             }
-            if ((fuelFlags & 0xC00000) == 0xC00000)
+            if ((fuelFlags & 0xC00000) != 0)
             {
                 fuelAvailability.Add("Jet4", (FuelAvailabilityEnum)((fuelFlags & 0xC00000) >> 22));
             }
-            if ((fuelFlags & 0x3000000) == 0x3000000)
+            if ((fuelFlags & 0x3000000) != 0)
             {
                 fuelAvailability.Add("Jet5", (FuelAvailabilityEnum)((fuelFlags & 0x3000000) >> 24));
             }
