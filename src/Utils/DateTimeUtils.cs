@@ -6,15 +6,15 @@ namespace AcarsLib.Utils
     public static class DateTimeUtils
     {
         /// <summary>
-        /// Only the Hours component is shown, never whole days, so 1 day 2 hours 5 minutes gives
-        /// "02h 05m 00s". Minutes always show, even when zero.
+        /// Hours count the whole span, days included, so 1 day 2 hours 5 minutes gives
+        /// "26h 05m 00s". Minutes always show, even when zero.
         /// </summary>
         public static string HumanReadableTime(TimeSpan time, bool includeSeconds = true)
         {
-            var hours = time.Hours.ToString().PadLeft(2, '0');
+            var hours = ((int) time.TotalHours).ToString().PadLeft(2, '0');
             var min = time.Minutes.ToString().PadLeft(2, '0');
             var str = $"{min}m";
-            if (time.Hours > 0)
+            if ((int) time.TotalHours > 0)
                 str = $"{hours}h " + str;
 
             if (!includeSeconds)

@@ -12,7 +12,9 @@ public class UtilsTests
     [Fact]
     public void HumanReadableTimeShowsHoursOnlyWhenPresent()
     {
-        Assert.Equal("02h 05m 07s", DateTimeUtils.HumanReadableTime(new TimeSpan(1, 2, 5, 7)));
+        Assert.Equal("26h 05m 07s", DateTimeUtils.HumanReadableTime(new TimeSpan(1, 2, 5, 7)));
+        Assert.Equal("24h 00m 00s", DateTimeUtils.HumanReadableTime(TimeSpan.FromHours(24)));
+        Assert.Equal("02h 05m 07s", DateTimeUtils.HumanReadableTime(new TimeSpan(2, 5, 7)));
         Assert.Equal("05m", DateTimeUtils.HumanReadableTime(TimeSpan.FromMinutes(5), false));
     }
 

@@ -86,12 +86,12 @@ public class AirportJetway : BglNode
         ParkingName = (AirportParkingSpot.TaxiParkingNameEnum) reader.ReadUInt16();
         Suffix = (AirportParkingSpot.TaxiParkingSuffixEnum) reader.ReadUInt16();
 
-        // A named parking label replaces "Jetway". A suffix alone is appended straight after it
-        // with no space.
+        // A named parking label replaces "Jetway". A suffix alone is appended after it with one
+        // space.
         if (ParkingName != AirportParkingSpot.TaxiParkingNameEnum.NONE)
             DisplayLabel = ParkingName.Description() ?? "";
         else if (Suffix != AirportParkingSpot.TaxiParkingSuffixEnum.NONE)
-            DisplayLabel += Suffix.Description();
+            DisplayLabel += " " + Suffix.Description();
         
         // Number zero adds nothing, so a record with no name, suffix or number keeps the plain
         // "Jetway" label.

@@ -53,9 +53,8 @@ namespace AcarsLib.SimObjects.BglReader.Records
 
             IsDefaultTower = ((subSizeByte & 0x01) == 0x01);
 
-            // Bit 0 is the default flag, so the size uses the remaining bits; values such as 1 are
-            // not reachable because bit 0 is masked off.
-            OverrideSize = (OverrideSizeEnum) (subSizeByte & 0xFE);
+            // Bit 0 is also the default flag; every size value has it set, so it stays in the cast.
+            OverrideSize = (OverrideSizeEnum) subSizeByte;
 
             OverrideLevel = fileReader.ReadByte();
 
