@@ -104,5 +104,10 @@ public class VectorTests
         var bytes = new[] { 100u, 200u, 5u, 7u, 0u }.SelectMany(BitConverter.GetBytes).ToArray();
 
         Assert.Equal(new uint[] { 100, 200, 105, 207 }, VectorPolyLine.decodeMethod1FromBytes(2, bytes));
+
+        // Header bits 1 and 0x70 ask for a 23-bit read that takes its last byte from the buffer's end.
+        bytes = new[] { 100u, 200u, 5u, 7u, 5u }.SelectMany(BitConverter.GetBytes).Concat(new byte[] { 0x01, 0x70, 0, 0, 0 }).ToArray();
+
+        Assert.Equal(new uint[] { 100, 200, 105, 207, 110, 214 }, VectorPolyLine.decodeMethod1FromBytes(3, bytes));
     }
 }

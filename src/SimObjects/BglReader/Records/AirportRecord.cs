@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AcarsLib.SimObjects.BglReader.Utils;
 using NLog;
@@ -198,7 +199,7 @@ public class AirportRecord : BglNode
                         nbTaxiParkings++;
                         break;
                     // Unknown ids are skipped using their own size field and never added as
-                    // children. A size below 6 would move the stream backwards.
+                    // children. A size below 6 cannot be skipped and ends the subrecords.
                     default:
                         node = new BglNode(_bglFile)
                         {
@@ -209,6 +210,8 @@ public class AirportRecord : BglNode
                         var subNodeId = reader.ReadUInt16();
                         node.DisplayLabel = $"Airport_SubNode_{subNodeId:X2}";
                         node.NodeSize = reader.ReadInt32();
+                        if (node.NodeSize < 6)
+                            throw new InvalidDataException(node.DisplayLabel);
                         reader.BaseStream.Position += node.NodeSize - 6;
                         node = null;
                         break;
@@ -218,12 +221,13 @@ public class AirportRecord : BglNode
                     ChildNodes.Add(node);
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Log.Warn(e, "Airport {0}: a subrecord could not be read", Icao);
         }
         finally
         {
-            // A failed child read is swallowed, and reading resumes at the record end so the rest
+            // A failed child read is logged, and reading resumes at the record end so the rest
             // of the file stays aligned.
             reader.BaseStream.Position = recordEndPosition;
         }

@@ -405,10 +405,10 @@ namespace AcarsLib.SimObjects.BglReader.Records
                             {
                                 if (nbBitsRemaining < flag2 && nbBytesReadPlusOne < inputBuffer.Length)
                                 {
+                                    inputIndex2 = (inputIndex2 << 8) | inputBuffer[nbBytesReadSoFar2];
                                     nbBytesReadSoFar2++;
                                     nbBytesReadPlusOne++;
                                     nbBitsRemaining += 8;
-                                    inputIndex2 = (inputIndex2 << 8) | inputBuffer[nbBytesReadSoFar2];
                                 }
 
                                 if (nbBitsRemaining >= flag2)
