@@ -192,17 +192,17 @@ public class AirportParkingSpot : BglNode
         FilePosition = reader.BaseStream.Position;
 
         // First byte: bits 6-7 are pushback and bits 0-5 are the name index.
-        var flag1 = reader.ReadByte();
-        Pushback = (TaxiParkingPushbackEnum) ((int) flag1 & 192);
-        ParkingName = (TaxiParkingNameEnum) ((int) flag1 & 63);
+        var pushbackAndName = reader.ReadByte();
+        Pushback = (TaxiParkingPushbackEnum) (pushbackAndName & 192);
+        ParkingName = (TaxiParkingNameEnum) (pushbackAndName & 63);
 
         // Second byte: the low nibble is the type, and the high nibble is the low 4 bits of the
         // number.
-        var flag2 = reader.ReadByte();
-        ParkingType = (TaxiParkingTypeEnum) ((int) flag2 & 15);
-        Number = ((int) flag2 & 240) >> 4;
-        // The next byte supplies the higher bits. Example: flag2 0x53 and next byte 0x02 give type
-        // 3 and number 5 + 2*16 = 37.
+        var typeAndNumber = reader.ReadByte();
+        ParkingType = (TaxiParkingTypeEnum) (typeAndNumber & 15);
+        Number = (typeAndNumber & 240) >> 4;
+        // The next byte supplies the higher bits. Example: typeAndNumber 0x53 and next byte 0x02 give
+        // type 3 and number 5 + 2*16 = 37.
         Number += reader.ReadByte() * 16;
         
         NbAirlineCodes = reader.ReadByte();
@@ -215,7 +215,7 @@ public class AirportParkingSpot : BglNode
         Longitude = Utility.LongitudeFromDword(reader.ReadUInt32());
         Latitude = Utility.LatitudeFromDword(reader.ReadUInt32());
         // Only the low nibble decides the marking. The high bits are ignored.
-        NumberMarking = ((int) reader.ReadByte() & 15) > 0;
+        NumberMarking = (reader.ReadByte() & 15) > 0;
         Suffix = (TaxiParkingSuffixEnum) reader.ReadByte();
         Has3DMesh = reader.ReadByte() > 0;
         // Five bytes are skipped before the number bias floats.

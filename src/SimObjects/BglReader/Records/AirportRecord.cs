@@ -138,15 +138,15 @@ public class AirportRecord : BglNode
         TrafficScalar = reader.ReadByte() / 255.0f;
 
         // Bit 2 is closed, bit 0 is the star airport and bit 1 is TIN.
-        var flag1 = reader.ReadByte();
-        Closed = ((int) flag1 & 4) == 4;
-        StarAirport = ((int) flag1 & 1) == 1;
-        IsOnTIN = ((int) flag1 & 2) == 2;
+        var airportFlags = reader.ReadByte();
+        Closed = (airportFlags & 4) == 4;
+        StarAirport = (airportFlags & 1) == 1;
+        IsOnTIN = (airportFlags & 2) == 2;
 
-        //Bytes 0x11 through 0x12 is different according to readme. Use flag1 for closure
+        //Bytes 0x11 through 0x12 is different according to readme. Use airportFlags for closure
         reader.ReadBytes(2);
 
-        OnlyAddIfReplace = ((int) reader.ReadByte() & 1) == 1;
+        OnlyAddIfReplace = (reader.ReadByte() & 1) == 1;
 
         reader.ReadBytes(10);
         // NodeSize covers only the fixed header, not the subrecords.
@@ -356,24 +356,24 @@ public class AirportRecord : BglNode
 
         HasAvGas = true;
 
-        if (((int) flags[1] & 12) >= 4)
-            Fuel.Add("MOGAS : " + getFuelAvailability((byte) ((int) flags[1] & 12)));
+        if ((flags[1] & 12) >= 4)
+            Fuel.Add("MOGAS : " + getFuelAvailability((byte) (flags[1] & 12)));
 
-        if (((int) flags[1] & 3) > 0)
-            Fuel.Add("Octane 145 : " + getFuelAvailability((byte) ((int) flags[1] & 3)));
+        if ((flags[1] & 3) > 0)
+            Fuel.Add("Octane 145 : " + getFuelAvailability((byte) (flags[1] & 3)));
 
-        if (((int) flags[0] & 192) >= 64)
-            Fuel.Add("Octane 130 : " + getFuelAvailability((byte) (((int) flags[0] & 192) >> 4)));
+        if ((flags[0] & 192) >= 64)
+            Fuel.Add("Octane 130 : " + getFuelAvailability((byte) ((flags[0] & 192) >> 4)));
 
-        if (((int) flags[0] & 48) > 0)
-            Fuel.Add("Octane 100 : " + getFuelAvailability((byte) (((int) flags[0] & 48) >> 4)));
+        if ((flags[0] & 48) > 0)
+            Fuel.Add("Octane 100 : " + getFuelAvailability((byte) ((flags[0] & 48) >> 4)));
 
-        if (((int) flags[0] & 12) >= 4)
-            Fuel.Add("Octane 87 : " + getFuelAvailability((byte) ((int) flags[0] & 12)));
+        if ((flags[0] & 12) >= 4)
+            Fuel.Add("Octane 87 : " + getFuelAvailability((byte) (flags[0] & 12)));
 
-        if (((int) flags[0] & 3) <= 0)
+        if ((flags[0] & 3) <= 0)
             return;
-        Fuel.Add("Octane 73 : " + getFuelAvailability((byte) ((int) flags[0] & 3)));
+        Fuel.Add("Octane 73 : " + getFuelAvailability((byte) (flags[0] & 3)));
     }
 
     #endregion

@@ -112,9 +112,7 @@ namespace AcarsLib.SimObjects.BglReader.Records
             HasJetFuel = ((fuelFlags & 0x80000000) == 0x80000000);
             HasAvGas = ((fuelFlags & 0x40000000) == 0x40000000);
 
-            var TempDisFuelDictionary = FuelAvailability;
-            parseFuelFlags(fuelFlags, ref TempDisFuelDictionary);
-            FuelAvailability = TempDisFuelDictionary;
+            parseFuelFlags(fuelFlags, FuelAvailability);
 
             fileReader.BaseStream.Position = endPos;
         }
@@ -123,7 +121,7 @@ namespace AcarsLib.SimObjects.BglReader.Records
         /// Each fuel grade uses a 2-bit field; an entry is added with its availability unless that
         /// is No (0).
         /// </summary>
-        private static void parseFuelFlags(uint fuelFlags, ref Dictionary<string, FuelAvailabilityEnum> fuelAvailability)
+        private static void parseFuelFlags(uint fuelFlags, Dictionary<string, FuelAvailabilityEnum> fuelAvailability)
         {
             // AvGas
             if ((fuelFlags & 0x03) != 0)

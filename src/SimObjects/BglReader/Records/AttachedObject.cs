@@ -87,8 +87,7 @@ namespace AcarsLib.SimObjects.BglReader.Records
                 BiasX = fileReader.ReadSingle(); // m
                 BiasY = fileReader.ReadSingle(); // m
                 BiasZ = fileReader.ReadSingle(); // m
-                var rawgu = fileReader.ReadBytes(16);
-                InstanceId = new Guid(rawgu);
+                InstanceId = new Guid(fileReader.ReadBytes(16));
                 Probability = fileReader.ReadUInt16();
                 Randomness = fileReader.ReadUInt16();
 
