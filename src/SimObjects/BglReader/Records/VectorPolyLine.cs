@@ -248,36 +248,36 @@ namespace AcarsLib.SimObjects.BglReader.Records
             var firstPointY = fileReader.ReadUInt32();
             var secondPointDiffX = fileReader.ReadUInt32();
             var secondPointDiffY = fileReader.ReadUInt32();
-            var nbInt = fileReader.ReadInt32();
+            var compressedSize = fileReader.ReadInt32();
 
-            DataSize = nbInt + 20;
+            DataSize = compressedSize + 20;
 
-            if (nbPoints < 2 || nbPoints > int.MaxValue / 2 || nbInt < 0 ||
-                nbInt > fileReader.BaseStream.Length - fileReader.BaseStream.Position)
+            if (nbPoints < 2 || nbPoints > int.MaxValue / 2 || compressedSize < 0 ||
+                compressedSize > fileReader.BaseStream.Length - fileReader.BaseStream.Position)
             {
                 return new List<uint>();
             }
 
-            var inIntArray = fileReader.ReadBytes(nbInt);
+            var compressedData = fileReader.ReadBytes(compressedSize);
             var decompressedDataArray = new uint[2 * (nbPoints - 2)];
 
-            decodeMethod1_decompress(decompressedDataArray, inIntArray);
+            decodeMethod1_decompress(decompressedDataArray, compressedData);
 
             // load: $startPointX, $startPointY, $secondPointX, $secondPointY, 
-            var out2 = new uint[2 * nbPoints];
-            out2[0] = firstPointX;
-            out2[1] = firstPointY;
-            out2[2] = out2[0] + secondPointDiffX;
-            out2[3] = out2[1] + secondPointDiffY;
+            var pointData = new uint[2 * nbPoints];
+            pointData[0] = firstPointX;
+            pointData[1] = firstPointY;
+            pointData[2] = pointData[0] + secondPointDiffX;
+            pointData[3] = pointData[1] + secondPointDiffY;
             for (var i = 0; i < nbPoints - 2; i++)
             {
-                out2[2 * i + 4] = out2[2 * i + 2] + secondPointDiffX + decompressedDataArray[2 * i];
-                out2[2 * i + 5] = out2[2 * i + 3] + secondPointDiffY + decompressedDataArray[2 * i + 1];
+                pointData[2 * i + 4] = pointData[2 * i + 2] + secondPointDiffX + decompressedDataArray[2 * i];
+                pointData[2 * i + 5] = pointData[2 * i + 3] + secondPointDiffY + decompressedDataArray[2 * i + 1];
                 secondPointDiffY += decompressedDataArray[2 * i + 1];
                 secondPointDiffX += decompressedDataArray[2 * i];
             }
 
-            return out2.ToList();
+            return pointData.ToList();
         }
 
         public static List<uint> decodeMethod1FromBytes(int nbPoints, byte[] listOfBytes)
@@ -286,34 +286,35 @@ namespace AcarsLib.SimObjects.BglReader.Records
             var firstPointY = BitConverter.ToUInt32(listOfBytes, 4);
             var secondPointDiffX = BitConverter.ToUInt32(listOfBytes, 8);
             var secondPointDiffY = BitConverter.ToUInt32(listOfBytes, 12);
-            var nbInt = BitConverter.ToInt32(listOfBytes, 16);
+            var compressedSize = BitConverter.ToInt32(listOfBytes, 16);
 
-            if (nbPoints < 2 || nbPoints > int.MaxValue / 2 || nbInt < 0 || nbInt > listOfBytes.Length - 20)
+            if (nbPoints < 2 || nbPoints > int.MaxValue / 2 || compressedSize < 0 ||
+                compressedSize > listOfBytes.Length - 20)
             {
                 return new List<uint>();
             }
 
-            var inIntArray = new byte[nbInt];
-            Array.Copy(listOfBytes, 20, inIntArray, 0, nbInt);
+            var compressedData = new byte[compressedSize];
+            Array.Copy(listOfBytes, 20, compressedData, 0, compressedSize);
             var decompressedDataArray = new uint[2 * (nbPoints - 2)];
 
-            decodeMethod1_decompress(decompressedDataArray, inIntArray);
+            decodeMethod1_decompress(decompressedDataArray, compressedData);
 
             // load: $startPointX, $startPointY, $secondPointX, $secondPointY, 
-            var out2 = new uint[2 * nbPoints];
-            out2[0] = firstPointX;
-            out2[1] = firstPointY;
-            out2[2] = out2[0] + secondPointDiffX;
-            out2[3] = out2[1] + secondPointDiffY;
+            var pointData = new uint[2 * nbPoints];
+            pointData[0] = firstPointX;
+            pointData[1] = firstPointY;
+            pointData[2] = pointData[0] + secondPointDiffX;
+            pointData[3] = pointData[1] + secondPointDiffY;
             for (var i = 0; i < nbPoints - 2; i++)
             {
-                out2[2 * i + 4] = out2[2 * i + 2] + secondPointDiffX + decompressedDataArray[2 * i];
-                out2[2 * i + 5] = out2[2 * i + 3] + secondPointDiffY + decompressedDataArray[2 * i + 1];
+                pointData[2 * i + 4] = pointData[2 * i + 2] + secondPointDiffX + decompressedDataArray[2 * i];
+                pointData[2 * i + 5] = pointData[2 * i + 3] + secondPointDiffY + decompressedDataArray[2 * i + 1];
                 secondPointDiffY += decompressedDataArray[2 * i + 1];
                 secondPointDiffX += decompressedDataArray[2 * i];
             }
 
-            return out2.ToList();
+            return pointData.ToList();
         }
 
         private struct Method1InternalStruct
@@ -329,7 +330,7 @@ namespace AcarsLib.SimObjects.BglReader.Records
             var andMasks = new uint[]
                 { 0x00, 0x01, 0x03, 0x07, 0x0F, 0x1F, 0x3F, 0x7F };
 
-            var struct1 = new Method1InternalStruct();
+            var state = new Method1InternalStruct();
 
             var nbBytesReadSoFar = (uint)inputBuffer.Length;
             var outputBufferSize = (uint)outputBuffer.Length;
@@ -338,33 +339,31 @@ namespace AcarsLib.SimObjects.BglReader.Records
             {
                 Array.Clear(outputBuffer, 0, outputBuffer.Length);
 
-                // initialized on the first move
-                var inputIndex = 0;
                 uint nbBytesReadPlusOne = 1;
                 var firstValue = inputBuffer[0] >> 2;
 
-                var nbBytesReadSoFar2 = (uint)(inputIndex + 1);
+                var inputIndex = 1u;
                 var nbBitsRemaining = 0;
 
-                var inputData = (uint)(inputBuffer[0] & 0x3);
-                var inputIndex2 = 0u;
+                var headerBits = (uint)(inputBuffer[0] & 0x3);
+                var inputData = 0u;
                 var valueToAdd = 0u;
-                if (inputData != 0)
+                if (headerBits != 0)
                 {
-                    uint nbBytesReadPlusOne2;
+                    uint nbBitsToSkip;
 
                     if (nbBytesReadPlusOne >= nbBytesReadSoFar)
                     {
                         nbBytesReadSoFar = uint.MaxValue;
-                        nbBytesReadPlusOne2 = nbBytesReadSoFar;
+                        nbBitsToSkip = nbBytesReadSoFar;
                     }
                     else
                     {
-                        valueToAdd = (inputData << 8) | inputBuffer[nbBytesReadSoFar2];
+                        valueToAdd = (headerBits << 8) | inputBuffer[inputIndex];
                         nbBitsRemaining += 8;
-                        nbBytesReadSoFar2++;
+                        inputIndex++;
                         nbBytesReadPlusOne++;
-                        nbBytesReadPlusOne2 = nbBytesReadPlusOne;
+                        nbBitsToSkip = nbBytesReadPlusOne;
                     }
 
                     if (nbBitsRemaining >= 4)
@@ -372,195 +371,195 @@ namespace AcarsLib.SimObjects.BglReader.Records
                         nbBitsRemaining -= 4;
                         var offset = valueToAdd >> nbBitsRemaining;
 
-                        inputIndex2 = valueToAdd & andMasks[nbBitsRemaining];
-                        nbBytesReadPlusOne2 = offset;
+                        inputData = valueToAdd & andMasks[nbBitsRemaining];
+                        nbBitsToSkip = offset;
                         nbBytesReadSoFar = offset;
                     }
 
-                    if (inputData < BIT31)
+                    if (headerBits < BIT31)
                     {
-                        var flag = inputData + 1;
+                        var nbSkipRounds = headerBits + 1;
 
-                        for (var k = 0; k < flag; k++)
+                        for (var k = 0; k < nbSkipRounds; k++)
                         {
-                            var flag2 = nbBytesReadPlusOne2;
-                            if (nbBytesReadPlusOne2 >= 8)
+                            var nbBitsLeft = nbBitsToSkip;
+                            if (nbBitsToSkip >= 8)
                             {
-                                var num7 = nbBytesReadPlusOne2 / 8;
-                                flag2 = nbBytesReadPlusOne2 % 8;
+                                var nbWholeBytes = nbBitsToSkip / 8;
+                                nbBitsLeft = nbBitsToSkip % 8;
                                 do
                                 {
                                     if (nbBytesReadPlusOne < inputBuffer.Length)
                                     {
-                                        inputIndex2 = inputBuffer[nbBytesReadSoFar2] &
+                                        inputData = inputBuffer[inputIndex] &
                                                       andMasks[nbBitsRemaining];
-                                        nbBytesReadSoFar2++;
-                                        nbBytesReadPlusOne2 = nbBytesReadSoFar;
+                                        inputIndex++;
+                                        nbBitsToSkip = nbBytesReadSoFar;
                                         nbBytesReadPlusOne++;
                                     }
-                                } while (--num7 != 0);
+                                } while (--nbWholeBytes != 0);
                             }
 
-                            if (flag2 != 0)
+                            if (nbBitsLeft != 0)
                             {
-                                if (nbBitsRemaining < flag2 && nbBytesReadPlusOne < inputBuffer.Length)
+                                if (nbBitsRemaining < nbBitsLeft && nbBytesReadPlusOne < inputBuffer.Length)
                                 {
-                                    inputIndex2 = (inputIndex2 << 8) | inputBuffer[nbBytesReadSoFar2];
-                                    nbBytesReadSoFar2++;
+                                    inputData = (inputData << 8) | inputBuffer[inputIndex];
+                                    inputIndex++;
                                     nbBytesReadPlusOne++;
                                     nbBitsRemaining += 8;
                                 }
 
-                                if (nbBitsRemaining >= flag2)
+                                if (nbBitsRemaining >= nbBitsLeft)
                                 {
-                                    nbBitsRemaining -= (int)flag2;
-                                    inputIndex2 &= andMasks[nbBitsRemaining];
+                                    nbBitsRemaining -= (int)nbBitsLeft;
+                                    inputData &= andMasks[nbBitsRemaining];
                                 }
                             }
                         }
                     }
 
                     nbBitsRemaining = 0;
-                    inputIndex2 = 0;
+                    inputData = 0;
                 }
 
                 if (firstValue > 0)
                 {
                     for (var l = 0; l < firstValue; l++)
                     {
-                        var flag3 = (uint)(1 << (firstValue - 1 - l));
-                        uint flag4 = 0;
+                        var bitToSet = (uint)(1 << (firstValue - 1 - l));
+                        uint outputIndex = 0;
                         if (l > 0 && outputBufferSize > 0)
                         {
-                            while (flag4 < outputBufferSize)
+                            while (outputIndex < outputBufferSize)
                             {
-                                if ((outputBuffer[flag4] & BIT30) != 0)
+                                if ((outputBuffer[outputIndex] & BIT30) != 0)
                                 {
-                                    var flag5 = false;
+                                    var inputExhausted = false;
                                     if (nbBitsRemaining == 0)
                                     {
                                         nbBitsRemaining = 8;
                                         if (nbBytesReadPlusOne >= inputBuffer.Length)
                                         {
-                                            outputBuffer[flag4] = outputBuffer[flag4] | flag3;
-                                            flag5 = true;
+                                            outputBuffer[outputIndex] = outputBuffer[outputIndex] | bitToSet;
+                                            inputExhausted = true;
                                         }
                                         else
                                         {
-                                            inputIndex2 = inputBuffer[nbBytesReadSoFar2];
-                                            nbBytesReadSoFar2++;
+                                            inputData = inputBuffer[inputIndex];
+                                            inputIndex++;
                                             nbBytesReadPlusOne++;
                                         }
                                     }
 
-                                    if (!flag5)
+                                    if (!inputExhausted)
                                     {
                                         nbBitsRemaining--;
-                                        var num9 = (int)(inputIndex2 >> nbBitsRemaining);
-                                        inputIndex2 &= andMasks[nbBitsRemaining];
-                                        if (num9 != 0)
+                                        var bit = inputData >> nbBitsRemaining;
+                                        inputData &= andMasks[nbBitsRemaining];
+                                        if (bit != 0)
                                         {
-                                            outputBuffer[flag4] |= flag3;
+                                            outputBuffer[outputIndex] |= bitToSet;
                                         }
                                     }
                                 }
 
-                                flag4++;
+                                outputIndex++;
                             }
                         }
 
-                        flag4 = 0;
-                        struct1.Value0 = 0;
-                        struct1.Value2 = 8;
-                        while (flag4 < outputBufferSize)
+                        outputIndex = 0;
+                        state.Value0 = 0;
+                        state.Value2 = 8;
+                        while (outputIndex < outputBufferSize)
                         {
-                            if ((outputBuffer[flag4] & BIT30) == 0)
+                            if ((outputBuffer[outputIndex] & BIT30) == 0)
                             {
-                                var num10 = (int)struct1.Value2 / 8;
-                                if (num10 == 0)
+                                var nbBitsNeeded = (int)state.Value2 / 8;
+                                if (nbBitsNeeded == 0)
                                 {
                                     if (writeOutputWithoutSkip(ref nbBitsRemaining, ref nbBytesReadPlusOne,
-                                        ref inputIndex2, inputBuffer, ref nbBytesReadSoFar2, andMasks, ref struct1,
-                                        outputBuffer, flag4, ref flag3))
+                                        ref inputData, inputBuffer, ref inputIndex, andMasks, ref state,
+                                        outputBuffer, outputIndex, ref bitToSet))
                                     {
-                                        struct1.Value2 += 4;
-                                        if (struct1.Value2 > 96u)
+                                        state.Value2 += 4;
+                                        if (state.Value2 > 96u)
                                         {
-                                            struct1.Value2 = 96;
+                                            state.Value2 = 96;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    struct1.Value1 = 1u << (num10 & ushort.MaxValue);
-                                    var flag6 = true;
+                                    state.Value1 = 1u << (nbBitsNeeded & ushort.MaxValue);
+                                    var readByteOk = true;
                                     if (nbBitsRemaining == 0)
                                     {
                                         nbBitsRemaining = 8;
                                         if (nbBytesReadPlusOne >= inputBuffer.Length)
                                         {
-                                            flag6 = false;
+                                            readByteOk = false;
                                             if (writeOutputWithSkip(ref nbBitsRemaining, ref nbBytesReadPlusOne,
-                                                    ref inputIndex2, ref nbBytesReadSoFar2, inputBuffer, andMasks,
-                                                    num10, outputBufferSize, ref struct1, ref flag4, outputBuffer,
-                                                    flag3))
+                                                    ref inputData, ref inputIndex, inputBuffer, andMasks,
+                                                    nbBitsNeeded, outputBufferSize, ref state, ref outputIndex,
+                                                    outputBuffer, bitToSet))
                                             {
                                                 break;
                                             }
                                         }
                                         else
                                         {
-                                            inputIndex2 = inputBuffer[nbBytesReadSoFar2];
-                                            nbBytesReadSoFar2++;
+                                            inputData = inputBuffer[inputIndex];
+                                            inputIndex++;
                                             nbBytesReadPlusOne++;
                                         }
                                     }
 
-                                    if (flag6)
+                                    if (readByteOk)
                                     {
                                         nbBitsRemaining--;
-                                        var num11 = (int)(inputIndex2 >> nbBitsRemaining);
-                                        inputIndex2 &= andMasks[nbBitsRemaining];
-                                        if (num11 != 0)
+                                        var bit = inputData >> nbBitsRemaining;
+                                        inputData &= andMasks[nbBitsRemaining];
+                                        if (bit != 0)
                                         {
                                             if (writeOutputWithSkip(ref nbBitsRemaining, ref nbBytesReadPlusOne,
-                                                ref inputIndex2, ref nbBytesReadSoFar2, inputBuffer, andMasks, num10,
-                                                outputBufferSize, ref struct1, ref flag4, outputBuffer, flag3))
+                                                ref inputData, ref inputIndex, inputBuffer, andMasks, nbBitsNeeded,
+                                                outputBufferSize, ref state, ref outputIndex, outputBuffer, bitToSet))
                                             {
                                                 break;
                                             }
                                         }
                                         else
                                         {
-                                            if (struct1.Value1 > 0)
+                                            if (state.Value1 > 0)
                                             {
-                                                while (flag4 < outputBufferSize && struct1.Value1 > 0)
+                                                while (outputIndex < outputBufferSize && state.Value1 > 0)
                                                 {
-                                                    if ((outputBuffer[flag4] & BIT30) == 0)
+                                                    if ((outputBuffer[outputIndex] & BIT30) == 0)
                                                     {
-                                                        struct1.Value1--;
+                                                        state.Value1--;
                                                     }
 
-                                                    flag4++;
+                                                    outputIndex++;
                                                 }
                                             }
 
-                                            flag4--;
-                                            struct1.Value2 += 5;
-                                            if (struct1.Value2 > 96)
+                                            outputIndex--;
+                                            state.Value2 += 5;
+                                            if (state.Value2 > 96)
                                             {
-                                                struct1.Value2 = 96;
+                                                state.Value2 = 96;
                                             }
                                         }
                                     }
                                 }
                             }
 
-                            flag4++;
+                            outputIndex++;
                         }
 
                         nbBitsRemaining = 0;
-                        inputIndex2 = 0;
+                        inputData = 0;
                     }
                 }
 
@@ -569,9 +568,9 @@ namespace AcarsLib.SimObjects.BglReader.Records
                     if (outputBuffer[m] != 0)
                     {
                         // 2's complement
-                        var flag7 = ((outputBuffer[m] > 0x7FFFFFFF) ? 1 : 0) != 0;
+                        var isNegative = outputBuffer[m] > 0x7FFFFFFF;
                         outputBuffer[m] &= ~(BIT30 | BIT31);
-                        if (flag7)
+                        if (isNegative)
                         {
                             outputBuffer[m] = (~outputBuffer[m] + 1);
                         }
@@ -582,10 +581,10 @@ namespace AcarsLib.SimObjects.BglReader.Records
 
         private static bool writeOutputWithSkip(ref int nbBitsRemainingToProcess, ref uint nbBytesReadSoFar,
             ref uint inputData, ref uint inputIndex, byte[] inputBuffer, IList<uint> andMask, int nbBitsNeeded,
-            uint outputBufferSize, ref Method1InternalStruct struct1, ref uint outputIndex, uint[] outputBuffer,
+            uint outputBufferSize, ref Method1InternalStruct state, ref uint outputIndex, uint[] outputBuffer,
             uint valueToAdd)
         {
-            var localDataRead1 = 0U;
+            var bitRead = 0U;
 
             // get a single bit from input buffer into input data...
             if (nbBitsRemainingToProcess == 0)
@@ -599,71 +598,71 @@ namespace AcarsLib.SimObjects.BglReader.Records
                 }
                 else
                 {
-                    localDataRead1 = uint.MaxValue;
+                    bitRead = uint.MaxValue;
                 }
             }
 
-            if (localDataRead1 != uint.MaxValue)
+            if (bitRead != uint.MaxValue)
             {
                 nbBitsRemainingToProcess--;
-                localDataRead1 = inputData >> nbBitsRemainingToProcess;
+                bitRead = inputData >> nbBitsRemainingToProcess;
                 inputData &= andMask[nbBitsRemainingToProcess];
             }
 
             // read the number of output entries to skip
-            var localDataRead = 0u;
-            var localDataRead2 = nbBitsNeeded;
+            var nbEntriesToSkip = 0u;
+            var nbBitsLeft = nbBitsNeeded;
             if (nbBitsNeeded >= 8)
             {
-                var num3 = nbBitsNeeded / 8;
-                localDataRead2 = nbBitsNeeded - 8 * num3;
+                var nbWholeBytes = nbBitsNeeded / 8;
+                nbBitsLeft = nbBitsNeeded - 8 * nbWholeBytes;
                 var dataReadNow = uint.MaxValue;
                 if (nbBytesReadSoFar < inputBuffer.Length)
                 {
-                    var flag = inputBuffer[(int)inputIndex];
+                    var nextByte = inputBuffer[inputIndex];
                     nbBytesReadSoFar++;
                     inputIndex++;
-                    dataReadNow = (inputData << (8 - nbBitsRemainingToProcess)) + ((uint)flag >> nbBitsRemainingToProcess);
-                    inputData = flag & andMask[nbBitsRemainingToProcess];
+                    dataReadNow = (inputData << (8 - nbBitsRemainingToProcess)) + ((uint)nextByte >> nbBitsRemainingToProcess);
+                    inputData = nextByte & andMask[nbBitsRemainingToProcess];
                 }
 
-                localDataRead = dataReadNow;
+                nbEntriesToSkip = dataReadNow;
             }
 
-            if (localDataRead2 != 0)
+            if (nbBitsLeft != 0)
             {
-                if (nbBitsRemainingToProcess < localDataRead2 && nbBytesReadSoFar >= inputBuffer.Length)
+                if (nbBitsRemainingToProcess < nbBitsLeft && nbBytesReadSoFar >= inputBuffer.Length)
                 {
-                    localDataRead = uint.MaxValue;
+                    nbEntriesToSkip = uint.MaxValue;
                 }
                 else
                 {
-                    if (nbBitsRemainingToProcess < localDataRead2 && nbBytesReadSoFar < inputBuffer.Length)
+                    if (nbBitsRemainingToProcess < nbBitsLeft && nbBytesReadSoFar < inputBuffer.Length)
                     {
-                        inputData = (inputData << 8) | inputBuffer[(int)inputIndex];
+                        inputData = (inputData << 8) | inputBuffer[inputIndex];
                         inputIndex++;
                         nbBitsRemainingToProcess += 8;
                         nbBytesReadSoFar++;
                     }
 
-                    nbBitsRemainingToProcess -= localDataRead2;
-                    localDataRead = (localDataRead << (localDataRead2 & 65535)) +
+                    nbBitsRemainingToProcess -= nbBitsLeft;
+                    nbEntriesToSkip = (nbEntriesToSkip << (nbBitsLeft & 65535)) +
                                     (inputData >> nbBitsRemainingToProcess);
                     inputData &= andMask[nbBitsRemainingToProcess];
                 }
             }
 
-            struct1.Value0 = localDataRead;
-            while (struct1.Value0 > 0U)
+            state.Value0 = nbEntriesToSkip;
+            while (state.Value0 > 0U)
             {
                 if (outputIndex >= outputBufferSize)
                 {
                     return true;
                 }
 
-                if ((outputBuffer[(int)outputIndex] & BIT30) == 0u)
+                if ((outputBuffer[outputIndex] & BIT30) == 0u)
                 {
-                    struct1.Value0--;
+                    state.Value0--;
                 }
 
                 outputIndex++;
@@ -680,22 +679,22 @@ namespace AcarsLib.SimObjects.BglReader.Records
             }
 
             // ok, let's output this at the appropriate bit location
-            setOutputValue(outputBuffer, (int)outputIndex, valueToAdd, localDataRead1 != 0, ref struct1, 6);
+            setOutputValue(outputBuffer, (int)outputIndex, valueToAdd, bitRead != 0, ref state, 6);
 
             return false;
         }
 
         private static bool writeOutputWithoutSkip(ref int nbBitsRemainingToProcess, ref uint nbBytesReadSoFar,
             ref uint inputData, IList<byte> inputBuffer, ref uint inputIndex, IList<uint> andMask,
-            ref Method1InternalStruct struct1, IList<uint> outputBuffer, uint outputIndex, ref uint valueToAdd)
+            ref Method1InternalStruct state, IList<uint> outputBuffer, uint outputIndex, ref uint valueToAdd)
         {
-            var localDataRead1 = 0u;
+            var bitRead = 0u;
             var readByteOk = true;
 
             // if we need to read one more byte
             if (nbBitsRemainingToProcess == 0)
             {
-                localDataRead1 = nbBytesReadSoFar;
+                bitRead = nbBytesReadSoFar;
                 nbBitsRemainingToProcess = 8;
                 if (nbBytesReadSoFar < inputBuffer.Count)
                 {
@@ -716,12 +715,12 @@ namespace AcarsLib.SimObjects.BglReader.Records
 
                 // this = a single bit
                 // get very last bit... 
-                localDataRead1 = (inputData >> nbBitsRemainingToProcess);
+                bitRead = (inputData >> nbBitsRemainingToProcess);
 
                 // remove at the beginning that bit we just read...
                 inputData &= andMask[nbBitsRemainingToProcess];
 
-                if (localDataRead1 == 0)
+                if (bitRead == 0)
                     return true;
             }
 
@@ -735,28 +734,28 @@ namespace AcarsLib.SimObjects.BglReader.Records
                     inputData = inputBuffer[(int)inputIndex];
                     nbBytesReadSoFar++;
                     inputIndex++;
-                    localDataRead1 = nbBytesReadSoFar;
+                    bitRead = nbBytesReadSoFar;
                 }
                 else
                 {
-                    localDataRead1 = uint.MaxValue;
+                    bitRead = uint.MaxValue;
                 }
             }
 
-            if (nbBitsRemainingToProcess < 8 || localDataRead1 != uint.MaxValue)
+            if (nbBitsRemainingToProcess < 8 || bitRead != uint.MaxValue)
             {
                 nbBitsRemainingToProcess--;
-                localDataRead1 = inputData >> nbBitsRemainingToProcess;
+                bitRead = inputData >> nbBitsRemainingToProcess;
                 inputData &= andMask[nbBitsRemainingToProcess];
             }
 
-            setOutputValue(outputBuffer, (int)outputIndex, valueToAdd, (localDataRead1 & 65535U) != 0, ref struct1, 3);
+            setOutputValue(outputBuffer, (int)outputIndex, valueToAdd, (bitRead & 65535U) != 0, ref state, 3);
 
             return false;
         }
 
         private static void setOutputValue(IList<uint> outputBuffer, int outputIndex, uint valueToAdd, bool setBit31,
-            ref Method1InternalStruct struct1, int value2Decrement)
+            ref Method1InternalStruct state, int value2Decrement)
         {
             uint temp;
 
@@ -770,10 +769,10 @@ namespace AcarsLib.SimObjects.BglReader.Records
             temp |= valueToAdd;
             outputBuffer[outputIndex] = temp;
 
-            struct1.Value2 -= (uint)value2Decrement;
-            if (struct1.Value2 <= 0x7FFFFFFF) return;
+            state.Value2 -= (uint)value2Decrement;
+            if (state.Value2 <= 0x7FFFFFFF) return;
 
-            struct1.Value2 = 0;
+            state.Value2 = 0;
         }
 
         #endregion
